@@ -1,0 +1,105 @@
+using System;
+using System.Activities;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+using System.ComponentModel;
+using System.ComponentModel.Composition;
+
+using CYVIVEX.Interface.Data.Kernel;
+using CYVIVEX.Interface.Module.OLEDB.Designers;
+
+using CYVIVEX.WorkflowBase;
+using CYVIVEX.WorkflowBase.Attributes;
+using CYVIVEX.Injection;
+
+namespace CYVIVEX.Interface.Module.OLEDB
+{
+	[Designer(typeof(UBIKOLEQueryDesigner))]
+	[Category("CYVIVEX Data Exchange")]
+    [Export(typeof(ICyvivexPlugin))]
+    [ExportMetadata("ID", "955B218C-8E05-4581-80BA-27459003FE3E")]
+    [ExportMetadata("Type", typeof(CreateOLEQueryScope))]
+    [ExportMetadata("Name", "OLEQueryScope")]
+    [ExportMetadata("Description", "WF Activity: Create OLE Query Scope")]
+    [ExportMetadata("Version", 2)]
+	[ExportMetadata("Company", "Fentalin GmbH")]
+	public class CreateOLEQueryScope: CreateOLETableScope, ICyvivexPlugin
+    {
+		#region Arguments
+
+		public InArgument<String> SQLStatement {get; set;}
+
+		#endregion Arguments
+
+		#region Constructor
+
+		public CreateOLEQueryScope()
+			: base()
+		{
+		}
+
+		#endregion Constructor
+
+		#region Overrides
+
+		protected override string GetTableName(NativeActivityContext context)
+		{
+			if (TableName != null && TableName.Expression != null)
+			{
+				return TableName.Expression.ToString();
+			}
+
+			return null;
+		}
+
+		protected override void Execute(NativeActivityContext context)
+		{
+			var result = false;
+			m_oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+
+			if (m_oledbprop != null)
+			{
+				var queryDescriptor = new OLEQueryDescriptor();
+
+				queryDescriptor.OLEStatement = new OLEQueryStatement(SQLStatement.Get(context));
+
+				string columnName = GetTableName(context);
+
+				if (!string.IsNullOrEmpty(columnName))
+				{
+					queryDescriptor.TableName = columnName;
+				}
+				else
+				{
+					columnName = queryDescriptor.TableName;
+				}
+
+				var descriptors = new List<OLEColumnDescriptor>();
+				descriptors.AddRange(Columns);
+
+				queryDescriptor.ColumnDescriptors = descriptors.ToArray();
+
+				if (m_oledbprop.OLEDB.ReadDataFromTable(queryDescriptor))
+				{
+					if (m_oledbprop.OLEDB.TryGetDataTable(columnName, out DataTable table))
+					{
+						Rows.Set(context, table.AsEnumerable());
+						context.Properties.Add("OLETableProperty", new OLETableProperty(table));
+
+						if (Activities.Count > 0)
+						{
+							context.ScheduleActivity(Activities[0], OnChildCompleted);
+						}
+
+						result = true;
+					}
+				}
+			}
+
+			Result.Set(context, result);
+		}
+		#endregion Overrides
+	}
+}

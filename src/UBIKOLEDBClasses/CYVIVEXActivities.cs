@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CYVIVEX.WorkflowBase;
+
+namespace CYVIVEX.Interface.Module.OLEDB
+{
+    public static class CYVIVEXActivities
+    {
+        public static List<Type> ActivityList()
+        {
+            List<Type> ActiviyTypes = new List<Type>();
+            foreach (Type T in System.Reflection.Assembly.GetExecutingAssembly().GetTypes())
+            {
+                if (T.GetInterfaces().Any(x =>
+                                   typeof(IUBIKActivity).IsAssignableFrom(x) || typeof(IUBIKNestableActivity).IsAssignableFrom(x)))
+                {
+                    ActiviyTypes.Add(T);
+                }
+            }
+            ActiviyTypes.Sort(delegate (Type t1, Type t2)
+            { return t1.Name.CompareTo(t2.Name); });
+            return ActiviyTypes;
+        }
+    }
+}
