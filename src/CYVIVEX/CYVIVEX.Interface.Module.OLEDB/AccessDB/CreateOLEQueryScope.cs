@@ -17,7 +17,7 @@ using CYVIVEX.Injection;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEQueryDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "955B218C-8E05-4581-80BA-27459003FE3E")]
     [ExportMetadata("Type", typeof(CreateOLEQueryScope))]

@@ -14,7 +14,7 @@ using CYVIVEX.Injection;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLERowDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "F415E384-258F-435A-A0FD-85C8BCF7B6DB")]
     [ExportMetadata("Type", typeof(CreateOLERow))]

@@ -14,7 +14,7 @@ using CYVIVEX.Injection;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLERowDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "FEE2C12C-0066-4046-A830-84B39CB1347D")]
     [ExportMetadata("Type", typeof(EditOLERow))]

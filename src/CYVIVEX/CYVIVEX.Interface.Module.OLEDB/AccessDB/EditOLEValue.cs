@@ -12,7 +12,7 @@ using CYVIVEX.Injection;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEValueDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "76428537-3D83-4B53-8FF4-820C001763E4")]
     [ExportMetadata("Type", typeof(EditOLEValue))]

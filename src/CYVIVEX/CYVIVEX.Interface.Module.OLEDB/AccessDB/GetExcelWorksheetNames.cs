@@ -13,7 +13,7 @@ using CYVIVEX.Injection;
 namespace  CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEDefaultDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "9FC65486-673B-4AD6-B8F0-DA74BA8800F2")]
     [ExportMetadata("Type", typeof(GetExcelWorksheetNames))]

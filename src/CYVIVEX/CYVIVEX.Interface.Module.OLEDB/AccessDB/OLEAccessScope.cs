@@ -13,7 +13,7 @@ using CYVIVEX.Interface.Module.OLEDB.Designers;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEScopeDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "66CA1D40-0968-44FD-B574-758B22D037A3")]
     [ExportMetadata("Type", typeof(OLEAccessScope))]

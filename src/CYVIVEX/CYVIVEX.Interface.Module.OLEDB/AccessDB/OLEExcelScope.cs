@@ -14,7 +14,7 @@ using CYVIVEX.Interface.Module.OLEDB.Designers;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEScopeDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "3F6164B0-6C88-45F3-9311-051885D15C53")]
     [ExportMetadata("Type", typeof(OLEExcelScope))]

@@ -13,7 +13,7 @@ using CYVIVEX.Interface.Module.OLEDB.Designers;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEScopeDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "1BB510D1-FA09-4EA5-BA6A-8C6E713A8208")]
     [ExportMetadata("Type", typeof(OLEOracleScope))]

@@ -13,7 +13,7 @@ using CYVIVEX.Interface.Module.OLEDB.Designers;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEScopeDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "12DC1B9B-5766-485C-85D3-5871B8FCA73C")]
     [ExportMetadata("Type", typeof(OLESQLScope))]

@@ -13,7 +13,7 @@ using CYVIVEX.Interface.Module.OLEDB.Designers;
 namespace CYVIVEX.Interface.Module.OLEDB
 {
 	[Designer(typeof(UBIKOLEScopeDesigner))]
-	[Category("CYVIVEX Data Exchange")]
+	[CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "E2A24FCC-BDB9-49AC-97B3-35FF2D62E1F3")]
     [ExportMetadata("Type", typeof(OLEODBCScope))]

@@ -77,6 +77,15 @@ namespace CYVIVEX.Interface.Module.OLEDB
         }
 
         /// <summary>
+        /// Tells whether the connection is open.
+        /// </summary>
+        /// <returns><c>true</c> if the connection is open, <c>false</c> otherwise</returns>
+        protected override bool ConnectionIsOpen()
+        {
+            return Connection != null && Connection.State == System.Data.ConnectionState.Open;
+        }
+
+        /// <summary>
         /// Opens the connection.
         /// </summary>
         /// <returns><c>true</c> if successful, <c>false</c> otherwise</returns>

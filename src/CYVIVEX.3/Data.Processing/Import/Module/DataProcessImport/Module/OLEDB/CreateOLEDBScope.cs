@@ -14,7 +14,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
     /// </summary>
     /// <typeparam name="T">The specific type</typeparam>
     [Designer(typeof(UBIKOLEScopeDesigner))]
-    [Category("CYVIVEX Data Exchange")]
+    [CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     public class OLEDBScope<T> : CYVIVEXNativeActivity<bool> where T : DatabaseOLE
     {
         TableBasedOLE m_ole;

@@ -113,7 +113,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
     /// </example>
     /// </summary>
     [Designer(typeof(UBIKOLEScopeDesigner))]
-    [Category("Z Obsolete Activities")]
+    [CYVIVEX.WorkflowBase.Attributes.Category("Z Obsolete Activities")]
     public class CreateOLEExcelScope : CYVIVEXNativeActivity<bool>
     {
         OLEExcel m_ole;

@@ -9,7 +9,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
     /// Create a scope for a oracle database
     /// </summary>
     [Designer(typeof(UBIKOLEScopeDesigner))]
-    [Category("Z Obsolete Activities")]
+    [CYVIVEX.WorkflowBase.Attributes.Category("Z Obsolete Activities")]
     public class CreateOLEOracleScope : CYVIVEX.Interface.Module.OLEDB.old.CreateOLEDBScope<OLEOracle>
     {
         /// <summary>

@@ -9,7 +9,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
     /// Create a scope for an ms sql database
     /// </summary>
     [Designer(typeof(UBIKOLEScopeDesigner))]
-    [Category("Z Obsolete Activities")]
+    [CYVIVEX.WorkflowBase.Attributes.Category("Z Obsolete Activities")]
     public class CreateOLESQLScope : CYVIVEX.Interface.Module.OLEDB.old.CreateOLEDBScope<OLESQL>
     {
         /// <summary>

@@ -19,7 +19,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
     /// Create a table and an associated scope for this table.
     /// </summary>
     [Designer(typeof(UBIKOLETableDesigner))]
-    [Category("CYVIVEX Data Exchange")]
+    [CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "7A0D0A1E-B2B2-460F-AB5E-ACB7F5E27B1B")]
     [ExportMetadata("Type", typeof(CreateOLETableScope))]

@@ -28,7 +28,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
     /// </code>
     /// </example>
     [Designer(typeof(UBIKOLENonQueryDesigner))]
-    [Category("CYVIVEX Data Exchange")]
+    [CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     [Export(typeof(ICyvivexPlugin))]
     [ExportMetadata("ID", "3E7FB98C-5E27-4752-87E5-3A5FC49DA621")]
     [ExportMetadata("Type", typeof(ExecuteNonQueryStatement))]
