@@ -80,6 +80,7 @@ namespace CYVIVEX.Interface.Module.OLEDB.old
             }
             if (m_ole.OpenConnection())
             {
+                Tables.Set(context, new List<OLETableDescriptor>(m_ole.TableDescriptors));
                 context.Properties.Add("OLEDBProperty", new OLEDBProperty(m_ole));
                 if (Activities.Count > 0)
                 {

@@ -85,6 +85,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 				{
 					if (m_oledbprop.OLEDB.TryGetDataTable(columnName, out DataTable table))
 					{
+						Table.Set(context, table);
 						Rows.Set(context, table.AsEnumerable());
 						context.Properties.Add("OLETableProperty", new OLETableProperty(table));
 

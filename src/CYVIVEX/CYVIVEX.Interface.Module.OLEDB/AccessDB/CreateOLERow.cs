@@ -78,6 +78,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 			{
 				DataRow row = m_tableProperty.Table.NewRow();
 				m_tableProperty.Table.Rows.Add(row);
+				DataRow.Set(context, row);
 
 				context.Properties.Add("OLERowProperty", new OLERowProperty(row) { NewRow = true });
 

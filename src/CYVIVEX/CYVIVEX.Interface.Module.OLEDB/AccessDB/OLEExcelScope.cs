@@ -82,6 +82,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 				if (m_ole.OpenConnection())
 				{
 					result = true;
+					Tables.Set(context, new List<OLETableDescriptor>(m_ole.TableDescriptors));
 
 					context.Properties.Add("OLEDBProperty", new OLEDBProperty(m_ole));
 

@@ -126,6 +126,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
             if (m_ole.OpenConnection())
             {
+                this.Tables.Set(context, new List<OLETableDescriptor>(m_ole.TableDescriptors));
                 context.Properties.Add("OLEDBProperty", new OLEDBProperty(m_ole));
                 if (this.Activities.Count > 0)
                 {

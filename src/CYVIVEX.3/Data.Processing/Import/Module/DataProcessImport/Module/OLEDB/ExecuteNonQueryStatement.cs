@@ -66,6 +66,8 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
             if (EffectedRecords != null)
                 EffectedRecords.Set(context, i);
+
+            this.Result.Set(context, i != -1);
         }
     }
 }
