@@ -61,6 +61,16 @@ namespace System.Activities
         }
 
         public Activity Activity { get; private set; }
+
+        /// <summary>
+        /// The value the activity of this instance set to its result, or the default one.
+        /// </summary>
+        internal TResult GetResult<TResult>(OutArgument<TResult> result)
+        {
+            object value;
+            Locations.TryGetValue(result, out value);
+            return value == null ? default(TResult) : (TResult)value;
+        }
     }
 
     /// <summary>
@@ -153,12 +163,8 @@ namespace System.Activities
 
         public ActivityInstance ScheduleActivity<TResult>(Activity<TResult> activity, CompletionCallback<TResult> onCompleted = null)
         {
-            return Instance.Executor.Schedule(activity, Instance, onCompleted == null ? null : new Action<NativeActivityContext, ActivityInstance>((context, completed) =>
-            {
-                object result;
-                completed.Locations.TryGetValue(activity.Result, out result);
-                onCompleted(context, completed, result == null ? default(TResult) : (TResult)result);
-            }), null);
+            return Instance.Executor.Schedule(activity, Instance, onCompleted == null ? null : new Action<NativeActivityContext, ActivityInstance>(
+                (context, completed) => onCompleted(context, completed, completed.GetResult(activity.Result))), null);
         }
 
         public ActivityInstance ScheduleAction<T>(ActivityAction<T> activityAction, T argument, CompletionCallback onCompleted = null)
@@ -315,9 +321,7 @@ namespace System.Activities
         /// </summary>
         public static TResult Invoke<TResult>(Activity<TResult> workflow)
         {
-            object result;
-            new WorkflowExecutor().Run(workflow).Locations.TryGetValue(workflow.Result, out result);
-            return result == null ? default(TResult) : (TResult)result;
+            return new WorkflowExecutor().Run(workflow).GetResult(workflow.Result);
         }
     }
 
