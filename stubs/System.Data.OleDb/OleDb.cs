@@ -177,8 +177,8 @@ namespace System.Data.OleDb
             {
                 foreach (IXLWorksheet sheet in workbook.Worksheets)
                 {
-                    int columns = Math.Max(1, sheet.LastColumnUsed() == null ? 0 : sheet.LastColumnUsed().ColumnNumber());
-                    int rows = sheet.LastRowUsed() == null ? 0 : sheet.LastRowUsed().RowNumber();
+                    int columns = Math.Max(1, sheet.LastColumnUsed()?.ColumnNumber() ?? 0);
+                    int rows = sheet.LastRowUsed()?.RowNumber() ?? 0;
                     int firstRow = m_headers ? 2 : 1;
                     List<string> names = new List<string>();
                     List<string> markers = new List<string>();
@@ -189,12 +189,13 @@ namespace System.Data.OleDb
                         markers.Add("@p" + column);
                     }
                     new SqliteCommand(string.Format("CREATE TABLE [{0}] ({1})", sheet.Name, string.Join(",", names)), this).ExecuteNonQuery();
+                    SqliteCommand insert = new SqliteCommand(string.Format("INSERT INTO [{0}] VALUES ({1})", sheet.Name, string.Join(",", markers)), this);
+                    markers.ForEach(marker => insert.Parameters.Add(new SqliteParameter { ParameterName = marker }));
                     for (int row = firstRow; row <= rows; row++)
                     {
-                        SqliteCommand insert = new SqliteCommand(string.Format("INSERT INTO [{0}] VALUES ({1})", sheet.Name, string.Join(",", markers)), this);
                         for (int column = 1; column <= columns; column++)
                         {
-                            insert.Parameters.AddWithValue("@p" + column, ToValue(sheet.Cell(row, column).Value));
+                            insert.Parameters[column - 1].Value = ToValue(sheet.Cell(row, column).Value);
                         }
                         insert.ExecuteNonQuery();
                     }
