@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
@@ -165,7 +166,8 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// Loads every worksheet into a table named as the sheet; its columns are named by the header row, or F1, F2, ...
+        /// Loads every worksheet into a table named as the sheet; its columns are named by the header row, or F1, F2, ...,
+        /// and typed REAL when their first value is a number, else TEXT, as the Excel provider types them by their cells.
         /// </summary>
         private void LoadWorkbook()
         {
@@ -185,7 +187,8 @@ namespace System.Data.OleDb
                     for (int column = 1; column <= columns; column++)
                     {
                         string header = m_headers ? sheet.Cell(1, column).GetString() : null;
-                        names.Add(string.Format("[{0}]", string.IsNullOrEmpty(header) ? "F" + column : header));
+                        IXLCell first = sheet.Column(column).CellsUsed().FirstOrDefault(cell => cell.Address.RowNumber >= firstRow);
+                        names.Add(string.Format("[{0}] {1}", string.IsNullOrEmpty(header) ? "F" + column : header, first != null && first.Value.IsNumber ? "REAL" : "TEXT"));
                         markers.Add("@p" + column);
                     }
                     new SqliteCommand(string.Format("CREATE TABLE [{0}] ({1})", sheet.Name, string.Join(",", names)), this).ExecuteNonQuery();

@@ -67,14 +67,17 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
             Assert.True((bool)outputs["Result"]);
             Assert.Equal("Sheet1", Assert.Single((List<OLETableDescriptor>)outputs["Tables"]).TableName);
 
-            CreateOLERow insert = new CreateOLERow { Activities = { Value("Name", DbType.String, "kiwi"), Value("Qty", DbType.Int32, 1) } };
+            CreateOLERow insert = new CreateOLERow { Activities = { Value("Name", DbType.String, "kiwi"), Value("Qty", DbType.Int32, 1), Value("Note", DbType.String, "fresh") } };
             Assert.True(WorkflowInvoker.Invoke(new OLEExcelScope { FullPath = file, ContainsHeaders = true, Activities = { new CreateOLETableScope { DisplayName = "Sheet1", Activities = { insert } } } }));
             Assert.Equal(new[] { "Name,Qty", "apple,6", "pear,10", "kiwi,1" }, Sheet(file, "Sheet1"));
 
             string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
             CreateOLERow row = new CreateOLERow { Activities = { Value("Name", DbType.String, "kiwi"), Value("Qty", DbType.Int32, 1) } };
-            Assert.True(WorkflowInvoker.Invoke(new OLEExcelScope { FullPath = missing, ContainsHeaders = true, Activities = { new CreateOLETableScope { TableName = "Fruit", Activities = { row } } } }));
+            OLEExcelScope create = new OLEExcelScope { FullPath = missing, ContainsHeaders = true, Activities = { new CreateOLETableScope { TableName = "Fruit", Activities = { row } } } };
+            Assert.True(WorkflowInvoker.Invoke(create));
             Assert.Equal(new[] { "Name,Qty" }, Sheet(missing, "Fruit"));
+            Assert.True(WorkflowInvoker.Invoke(create));
+            Assert.Equal(new[] { "Name,Qty", "kiwi,1" }, Sheet(missing, "Fruit"));
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
         }
 
         /// <summary>
-        /// A workbook with the sheet Sheet1 holding a header row (Name, Qty) and (apple, 3), (pear, 5), and an empty sheet Other.
+        /// A workbook with the sheet Sheet1 holding a header row (Name, Qty, Note) and (apple, 3, blank), (pear, 5, fragile), and an empty sheet Other.
         /// </summary>
         public static string Workbook()
         {
@@ -55,7 +55,7 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
             using (XLWorkbook workbook = new XLWorkbook())
             {
                 IXLWorksheet sheet = workbook.Worksheets.Add("Sheet1");
-                sheet.Cell(1, 1).InsertData(new[] { new object[] { "Name", "Qty" }, new object[] { "apple", 3 }, new object[] { "pear", 5 } });
+                sheet.Cell(1, 1).InsertData(new[] { new object[] { "Name", "Qty", "Note" }, new object[] { "apple", 3 }, new object[] { "pear", 5, "fragile" } });
                 workbook.Worksheets.Add("Other");
                 workbook.SaveAs(file);
             }
