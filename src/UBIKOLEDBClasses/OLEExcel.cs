@@ -171,9 +171,13 @@ namespace CYVIVEX.Interface.Module.OLEDB
                     Connection.Close();
 
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
-
+                    AddError("ReadExcelTable", exception.Message);
+                    if (Connection != null)
+                    {
+                        Connection.Close();
+                    }
                 }
             }
             return valid;
@@ -191,8 +195,10 @@ namespace CYVIVEX.Interface.Module.OLEDB
                         oc.Open();
                         foreach (OLETableDescriptor table in TableDescriptors)
                         {
-                            OleDbCommand command = new OleDbCommand(CreateStatement(table), oc);
-                            command.ExecuteNonQuery();
+                            using (OleDbCommand command = new OleDbCommand(CreateStatement(table), oc))
+                            {
+                                command.ExecuteNonQuery();
+                            }
                         }
                     }
                 }

@@ -33,7 +33,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
                 if (string.IsNullOrEmpty(base.TableName) && !string.IsNullOrEmpty(statement))
                 {
                     // Parse select statement
-                    int pos = statement.IndexOf(" FROM ");
+                    int pos = statement.IndexOf(" FROM ", StringComparison.OrdinalIgnoreCase);
                     if (pos > 0)
                     {
                         pos += " FROM ".Length;

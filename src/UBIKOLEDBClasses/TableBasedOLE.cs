@@ -50,15 +50,17 @@ namespace CYVIVEX.Interface.Module.OLEDB
         {
             try
             {
-                OleDbConnection oc = new OleDbConnection(OLEConnectString);
-                oc.Open();
-                DataTable schemaTable = oc.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
-                oc.Close();
-                return schemaTable;
+                using (OleDbConnection oc = new OleDbConnection(OLEConnectString))
+                {
+                    oc.Open();
+                    DataTable schemaTable = oc.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
+                    oc.Close();
+                    return schemaTable;
+                }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-
+                AddError("GetTableSchema", exception.Message);
             }
             return null;
         }

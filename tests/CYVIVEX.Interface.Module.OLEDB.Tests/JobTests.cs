@@ -36,6 +36,9 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
             Assert.True(WorkflowInvoker.Invoke(scope));
 
             Assert.Equal(new[] { "1,apple,4", "2,pear,6", "3,plum," }, Query(file, "SELECT * FROM Items ORDER BY Id"));
+
+            RunTwoInstances((path, row) => new OLESQLScope { DataSource = path, Activities = { TableScope("Items", null, row) } },
+                path => Query(path, "SELECT Name FROM Items"), Database(), Database());
         }
 
         [Theory]
@@ -78,6 +81,9 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
             Assert.Equal(new[] { "Name,Qty" }, Sheet(missing, "Fruit"));
             Assert.True(WorkflowInvoker.Invoke(create));
             Assert.Equal(new[] { "Name,Qty", "kiwi,1" }, Sheet(missing, "Fruit"));
+
+            RunTwoInstances((path, row) => new OLEExcelScope { FullPath = path, ContainsHeaders = true, Activities = { new CreateOLETableScope { DisplayName = "Sheet1", Activities = { row } } } },
+                path => Sheet(path, "Sheet1"), Workbook(), Workbook());
         }
 
         [Fact]
@@ -136,6 +142,9 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
             Assert.True((bool)outputs["Result"]);
             Assert.Equal("Sheet1", Assert.Single((List<OLETableDescriptor>)outputs["Tables"]).TableName);
             Assert.Equal(new[] { "Name,Qty", "apple,8", "pear,8" }, Sheet(workbook, "Sheet1"));
+
+            RunTwoInstances((path, row) => new CreateOLEExcelScope { FullPath = path, ContainsHeaders = true, Activities = { new CreateOLETableScope { DisplayName = "Sheet1", Activities = { row } } } },
+                path => Sheet(path, "Sheet1"), Workbook(), Workbook());
         }
 
         [Fact]

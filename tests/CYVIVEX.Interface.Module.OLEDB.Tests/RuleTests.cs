@@ -20,6 +20,21 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
             new OLEColumnDescriptor { Name = "Name", Type = DbType.String }
         };
 
+        /// <summary>
+        /// A SQL database on a file that tells whether its connection is left open.
+        /// </summary>
+        private class SQLProbe : OLESQL
+        {
+            public SQLProbe(string file) : base(file, null)
+            {
+            }
+
+            public bool IsOpen
+            {
+                get { return ConnectionIsOpen(); }
+            }
+        }
+
         [Fact]
         public void InvalidWorkflowsAreRefusedNamingTheProblem()
         {
@@ -87,8 +102,11 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
         public void FailuresAreReportedAndKeptInTheErrorStack()
         {
             string file = Database();
-            OLESQL sql = new OLESQL(file, null);
+            SQLProbe sql = new SQLProbe(file);
+            Assert.Equal(2, sql.ExecuteNonQueryStatement(new OLENonQueryStatement("UPDATE Items SET Qty = Qty")));
+            Assert.False(sql.IsOpen);
             Assert.Equal(-1, sql.ExecuteNonQueryStatement(new OLENonQueryStatement("UPDATE Nothing SET Qty = 0")));
+            Assert.False(sql.IsOpen);
             Assert.StartsWith("ExecuteNonQueryStatement @ ", Assert.Single(sql.ErrorStack()));
 
             Assert.True(sql.ReadDataFromTable(new OLETableDescriptor { TableName = "Items", ColumnDescriptors = Columns }));

@@ -6,8 +6,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using ClosedXML.Excel;
 using Microsoft.Data.Sqlite;
+using Xunit;
 
 namespace CYVIVEX.Interface.Module.OLEDB.Tests
 {
@@ -114,6 +117,38 @@ namespace CYVIVEX.Interface.Module.OLEDB.Tests
         public static EditOLEValue Value(string column, DbType type, object value)
         {
             return new EditOLEValue { ColumnName = column, DataType = type, Value = new Literal<object>(value) };
+        }
+
+        /// <summary>
+        /// Runs one workflow definition as two instances at once, each on its own file, as a host may: the first waits in the
+        /// row it appends until the second has run to its end. The row's Name is the name of the instance's file, which the file then holds.
+        /// </summary>
+        public static void RunTwoInstances(Func<InArgument<string>, CreateOLERow, Activity<bool>> build, Func<string, List<string>> rows, string first, string second)
+        {
+            AsyncLocal<string> file = new AsyncLocal<string>();
+            using (ManualResetEventSlim waiting = new ManualResetEventSlim())
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                Func<string> value = () =>
+                {
+                    if (file.Value == first && !waiting.IsSet)
+                    {
+                        waiting.Set();
+                        done.Wait(TimeSpan.FromSeconds(30));
+                    }
+                    return Path.GetFileName(file.Value);
+                };
+                Activity<bool> workflow = build(new InArgument<string>(c => file.Value),
+                    new CreateOLERow { Activities = { new EditOLEValue { ColumnName = "Name", DataType = DbType.String, Value = new LambdaValue<object>(c => value()) } } });
+                Task<bool> parked = Task.Run(() => { file.Value = first; return WorkflowInvoker.Invoke(workflow); });
+                Assert.True(waiting.Wait(TimeSpan.FromSeconds(30)));
+                file.Value = second;
+                Assert.True(WorkflowInvoker.Invoke(workflow));
+                done.Set();
+                Assert.True(parked.Result);
+            }
+            Assert.Contains(rows(first), row => row.StartsWith(Path.GetFileName(first)));
+            Assert.Contains(rows(second), row => row.StartsWith(Path.GetFileName(second)));
         }
     }
 }

@@ -50,8 +50,6 @@ namespace CYVIVEX.Interface.Module.OLEDB.old
 
         public OutArgument<List<OLETableDescriptor>> Tables { get; set; }
 
-        private TableBasedOLE m_ole;
-
         private Variable<int> current = new Variable<int> { Default = 0 };
 
         public CreateOLEDBScope()
@@ -69,19 +67,19 @@ namespace CYVIVEX.Interface.Module.OLEDB.old
         protected override void Execute(NativeActivityContext context)
         {
             bool success = true;
-            m_ole = CreateOLEObject(GetDataSource(), GetInitialCatalogue(), GetUserName(), GetPassword());
+            TableBasedOLE ole = CreateOLEObject(GetDataSource(), GetInitialCatalogue(), GetUserName(), GetPassword());
 
             List<Activity> activities = new List<Activity>();
             activities.AddRange(GetChildActivities(typeof(CreateOLETableScope)));
             foreach (Activity act in activities)
             {
                 OLETableDescriptor ot = (act as CreateOLETableScope).CreateTableDescriptor(context);
-                m_ole.AddTableDescriptor(ot);
+                ole.AddTableDescriptor(ot);
             }
-            if (m_ole.OpenConnection())
+            if (ole.OpenConnection())
             {
-                Tables.Set(context, new List<OLETableDescriptor>(m_ole.TableDescriptors));
-                context.Properties.Add("OLEDBProperty", new OLEDBProperty(m_ole));
+                Tables.Set(context, new List<OLETableDescriptor>(ole.TableDescriptors));
+                context.Properties.Add("OLEDBProperty", new OLEDBProperty(ole));
                 if (Activities.Count > 0)
                 {
                     context.ScheduleActivity(Activities[0], OnChildCompleted);
@@ -139,10 +137,10 @@ namespace CYVIVEX.Interface.Module.OLEDB.old
                             row.BeginEdit();
                             row[columnName] = p.Value;
                             row.EndEdit();
-                            m_ole.RegisterForUpdate(row);
+                            op.OLEDB.RegisterForUpdate(row);
                         }
                     }
-                    m_ole.Update();
+                    op.OLEDB.Update();
                 }
             }
 

@@ -57,9 +57,9 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		protected override void Execute(NativeActivityContext context)
 		{
 			var result = false;
-			m_oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+			var oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
 
-			if (m_oledbprop != null)
+			if (oledbprop != null)
 			{
 				var queryDescriptor = new OLEQueryDescriptor();
 
@@ -81,9 +81,9 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
 				queryDescriptor.ColumnDescriptors = descriptors.ToArray();
 
-				if (m_oledbprop.OLEDB.ReadDataFromTable(queryDescriptor))
+				if (oledbprop.OLEDB.ReadDataFromTable(queryDescriptor))
 				{
-					if (m_oledbprop.OLEDB.TryGetDataTable(columnName, out DataTable table))
+					if (oledbprop.OLEDB.TryGetDataTable(columnName, out DataTable table))
 					{
 						Table.Set(context, table);
 						Rows.Set(context, table.AsEnumerable());

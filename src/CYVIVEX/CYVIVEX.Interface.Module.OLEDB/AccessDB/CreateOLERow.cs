@@ -25,8 +25,6 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
 	public class CreateOLERow: CYVIVEXNativeActivity<bool>, IOLERowActivity, ICyvivexPlugin
     {
-		private OLETableProperty m_tableProperty;
-
 		#region Arguments
 
 		public OutArgument<DataRow> DataRow {get; set;}
@@ -72,12 +70,12 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		{
 			var result = false;
 
-			m_tableProperty = context.Properties.Find("OLETableProperty") as OLETableProperty;
+			var tableProperty = context.Properties.Find("OLETableProperty") as OLETableProperty;
 
-			if (m_tableProperty != null)
+			if (tableProperty != null)
 			{
-				DataRow row = m_tableProperty.Table.NewRow();
-				m_tableProperty.Table.Rows.Add(row);
+				DataRow row = tableProperty.Table.NewRow();
+				tableProperty.Table.Rows.Add(row);
 				DataRow.Set(context, row);
 
 				context.Properties.Add("OLERowProperty", new OLERowProperty(row) { NewRow = true });

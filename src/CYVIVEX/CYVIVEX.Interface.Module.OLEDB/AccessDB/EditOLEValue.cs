@@ -25,7 +25,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
     {
 		#region Member variable
 
-		private DataRow m_row;
+		private readonly Variable<DataRow> m_row = new Variable<DataRow>();
 		
 		#endregion Member variable
 
@@ -98,6 +98,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 				metadata.AddValidationError("Property 'Value' of OLE Value activity cannot be null or empty");
 			}
 
+			metadata.AddImplementationVariable(m_row);
 			base.CacheMetadata(metadata);
 		}
 
@@ -109,17 +110,17 @@ namespace CYVIVEX.Interface.Module.OLEDB
 			{
 				var property = context.Properties.Find("OLERowProperty") as OLERowProperty;
 
-				if (property.Row != m_row)
+				if (property.Row != m_row.Get(context))
 				{
-					m_row = property.Row;
+					m_row.Set(context, property.Row);
 				}
 			}
 			else
 			{
-				m_row = DataRow.Get(context);
+				m_row.Set(context, DataRow.Get(context));
 			}
 
-			if (m_row != null)
+			if (m_row.Get(context) != null)
 			{
 				if (Value != null && IsPrimary == false)
 				{
@@ -141,7 +142,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 				var transaction = new OLETransactionProperty();
 
 				transaction.ColumnName = GetColumnName();
-				transaction.DataRow = m_row;
+				transaction.DataRow = m_row.Get(context);
 				transaction.DataTable = tableProperty.Table;
 				transaction.Value = result;
 

@@ -23,8 +23,6 @@ namespace  CYVIVEX.Interface.Module.OLEDB
 	[ExportMetadata("Company", "Fentalin GmbH")]
 	public class GetExcelWorksheetNames: CYVIVEXNativeActivity<bool>, ICyvivexPlugin
     {
-		private OLEExcel m_ole;
-
 		#region Arguments
 
 		public InArgument<string> FullPath {get; set;}
@@ -50,8 +48,8 @@ namespace  CYVIVEX.Interface.Module.OLEDB
 
 			if (!String.IsNullOrEmpty(fullPath))
 			{
-				m_ole = new OLEExcel(fullPath, false);
-				WorksheetNames.Set(context, new List<string>(m_ole.GetSourceWorksheetNames()));
+				var ole = new OLEExcel(fullPath, false);
+				WorksheetNames.Set(context, new List<string>(ole.GetSourceWorksheetNames()));
 
 				result = true;
 			}

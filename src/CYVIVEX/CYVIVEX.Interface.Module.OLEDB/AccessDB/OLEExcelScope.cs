@@ -24,8 +24,6 @@ namespace CYVIVEX.Interface.Module.OLEDB
 	[ExportMetadata("Company", "Fentalin GmbH")]
 	public class OLEExcelScope: CYVIVEXNativeActivity<bool>, ICyvivexPlugin
     {
-		private OLEExcel m_ole;
-
 		#region Arguments
 
 		[Browsable(false)]
@@ -69,22 +67,22 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
 			if (!String.IsNullOrEmpty(fullPath))
 			{
-				m_ole = new OLEExcel(fullPath, containsHeaders);
+				var ole = new OLEExcel(fullPath, containsHeaders);
 
 				foreach (var child in GetChildActivities(typeof(CreateOLETableScope)))
 				{
 					var scope = child as CreateOLETableScope;
 					OLETableDescriptor tableDescriptor = scope.CreateTableDescriptor(context);
 
-					m_ole.AddTableDescription(tableDescriptor);
+					ole.AddTableDescription(tableDescriptor);
 				}
 
-				if (m_ole.OpenConnection())
+				if (ole.OpenConnection())
 				{
 					result = true;
-					Tables.Set(context, new List<OLETableDescriptor>(m_ole.TableDescriptors));
+					Tables.Set(context, new List<OLETableDescriptor>(ole.TableDescriptors));
 
-					context.Properties.Add("OLEDBProperty", new OLEDBProperty(m_ole));
+					context.Properties.Add("OLEDBProperty", new OLEDBProperty(ole));
 
 					if (Activities.Count > 0)
 					{
@@ -132,7 +130,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 								dataRow.BeginEdit();
 								dataRow[columnName] = transaction.Value;
 								dataRow.EndEdit();
-								m_ole.RegisterForUpdate(dataRow);
+								property.OLEDB.RegisterForUpdate(dataRow);
 
 								break;
 							}
@@ -140,14 +138,14 @@ namespace CYVIVEX.Interface.Module.OLEDB
 							case OLETransactionProperty.TransactionModes.Insert:
 							{
 								dataRow[columnName] = transaction.Value;
-								m_ole.RegisterForUpdate(dataRow);
+								property.OLEDB.RegisterForUpdate(dataRow);
 
 								break;
 							}
 						}
 					}
 
-					m_ole.Update();
+					property.OLEDB.Update();
 				}
 			}
 		}

@@ -72,9 +72,12 @@ namespace CYVIVEX.Interface.Module.OLEDB
             {
                 try
                 {
-                    Connection = new OleDbConnection(OLEConnectString);
-                    Connection.Open();
-                    ret = new OleDbCommand(statement.Statement, Connection).ExecuteNonQuery();
+                    using (Connection = new OleDbConnection(OLEConnectString))
+                    using (OleDbCommand command = new OleDbCommand(statement.Statement, Connection))
+                    {
+                        Connection.Open();
+                        ret = command.ExecuteNonQuery();
+                    }
                 }
                 catch (Exception exception)
                 {
@@ -133,8 +136,9 @@ namespace CYVIVEX.Interface.Module.OLEDB
                     m_adapter.Add(table.TableName, adapter);
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                AddError("ReadData", exception.Message);
                 returnValue = false;
             }
             return returnValue;

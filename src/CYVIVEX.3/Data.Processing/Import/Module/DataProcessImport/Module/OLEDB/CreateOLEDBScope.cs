@@ -17,8 +17,6 @@ namespace CYVIVEX.Interface.Module.OLEDB
     [CYVIVEX.WorkflowBase.Attributes.Category("CYVIVEX Data Exchange")]
     public class OLEDBScope<T> : CYVIVEXNativeActivity<bool> where T : DatabaseOLE
     {
-        TableBasedOLE m_ole;
-
         /// <summary>
         /// Gets or sets the activities.
         /// </summary>
@@ -110,7 +108,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
         protected override void Execute(NativeActivityContext context)
         {
             bool res = true;
-            m_ole = this.CreateOLEObject(
+            TableBasedOLE ole = this.CreateOLEObject(
                 this.DataSource.Get(context), 
                 this.InitialCatalogue.Get(context), 
                 this.UserName.Get(context), 
@@ -120,14 +118,14 @@ namespace CYVIVEX.Interface.Module.OLEDB
             foreach (Activity o in list)
             {
                 OLETableDescriptor table = (o as CreateOLETableScope).CreateTableDescriptor(context);
-                m_ole.AddTableDescriptor(table);
+                ole.AddTableDescriptor(table);
             }
 
 
-            if (m_ole.OpenConnection())
+            if (ole.OpenConnection())
             {
-                this.Tables.Set(context, new List<OLETableDescriptor>(m_ole.TableDescriptors));
-                context.Properties.Add("OLEDBProperty", new OLEDBProperty(m_ole));
+                this.Tables.Set(context, new List<OLETableDescriptor>(ole.TableDescriptors));
+                context.Properties.Add("OLEDBProperty", new OLEDBProperty(ole));
                 if (this.Activities.Count > 0)
                 {
                     context.ScheduleActivity(this.Activities[0], this.OnChildCompleted);
@@ -203,10 +201,10 @@ namespace CYVIVEX.Interface.Module.OLEDB
                             row.BeginEdit();
                             row[column] = oletransaction.Value;
                             row.EndEdit();
-                            m_ole.RegisterForUpdate(row);
+                            prop.OLEDB.RegisterForUpdate(row);
                         }
                     }
-                    m_ole.Update();
+                    prop.OLEDB.Update();
                 }
             }
         }

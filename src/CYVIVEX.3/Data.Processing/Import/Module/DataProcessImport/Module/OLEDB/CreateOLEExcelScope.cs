@@ -116,8 +116,6 @@ namespace CYVIVEX.Interface.Module.OLEDB
     [CYVIVEX.WorkflowBase.Attributes.Category("Z Obsolete Activities")]
     public class CreateOLEExcelScope : CYVIVEXNativeActivity<bool>
     {
-        OLEExcel m_ole;
-
         /// <summary>
         /// Gets or sets the activities.
         /// </summary>
@@ -182,18 +180,18 @@ namespace CYVIVEX.Interface.Module.OLEDB
             bool containsHeaders = this.ContainsHeaders;
             if (!string.IsNullOrEmpty(fullPath))
             {
-                m_ole = new OLEExcel(fullPath, containsHeaders);
+                OLEExcel ole = new OLEExcel(fullPath, containsHeaders);
                 foreach (Activity child in this.GetChildActivities(typeof(CreateOLETableScope)))
                 {
                     var tableScope = child as CreateOLETableScope;
                     OLETableDescriptor table = new OLETableDescriptor { TableName = tableScope.DisplayName, ColumnDescriptors = tableScope.Columns.ToArray() };
-                    m_ole.AddTableDescription(table);
+                    ole.AddTableDescription(table);
                 }
-                if (m_ole.OpenConnection())
+                if (ole.OpenConnection())
                 {
                     res = true;
-                    this.Tables.Set(context, new List<OLETableDescriptor>(m_ole.TableDescriptors));
-                    context.Properties.Add("OLEDBProperty", new OLEDBProperty(m_ole));
+                    this.Tables.Set(context, new List<OLETableDescriptor>(ole.TableDescriptors));
+                    context.Properties.Add("OLEDBProperty", new OLEDBProperty(ole));
                     if (this.Activities.Count > 0)
                     {
                         context.ScheduleActivity(this.Activities[0], this.OnChildCompleted);
@@ -242,15 +240,15 @@ namespace CYVIVEX.Interface.Module.OLEDB
                             row.BeginEdit();
                             row[column] = oletransaction.Value;
                             row.EndEdit();
-                            m_ole.RegisterForUpdate(row);
+                            prop.OLEDB.RegisterForUpdate(row);
                         }
                         else if (oletransaction.TransactionMode == OLETransactionProperty.TransactionModes.Insert)
                         {
                             row[column] = oletransaction.Value;
-                            m_ole.RegisterForUpdate(row);
+                            prop.OLEDB.RegisterForUpdate(row);
                         }
                     }
-                    m_ole.Update();
+                    prop.OLEDB.Update();
                 }
             }
         }

@@ -29,8 +29,6 @@ namespace CYVIVEX.Interface.Module.OLEDB
     [ExportMetadata("Company", "Fentalin GmbH")]
     public class CreateOLETableScope : CYVIVEXNativeActivity<bool>, ICyvivexPlugin
     {
-        protected OLEDBProperty m_oledbprop;
-
         /// <summary>
         /// Gets or sets the body.
         /// </summary>
@@ -147,10 +145,10 @@ namespace CYVIVEX.Interface.Module.OLEDB
         {
             bool res = false;
             string tableName = this.GetTableName(context);
-            this.m_oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+            OLEDBProperty oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
 
             DataTable table;
-            if (this.m_oledbprop != null && this.m_oledbprop.OLEDB.TryGetDataTable(tableName, out table))
+            if (oledbprop != null && oledbprop.OLEDB.TryGetDataTable(tableName, out table))
             {
                 this.Table.Set(context, table);
                 this.Rows.Set(context, table.AsEnumerable());
@@ -181,11 +179,12 @@ namespace CYVIVEX.Interface.Module.OLEDB
             else
             {
                 OLETableProperty prop = context.Properties.Find("OLETableProperty") as OLETableProperty;
+                OLEDBProperty oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
                 if (prop != null)
                 {
                     foreach (OLETransactionProperty oletransaction in prop.Transactions)
                     {
-                        this.m_oledbprop.Transactions.Add(oletransaction);
+                        oledbprop.Transactions.Add(oletransaction);
                     }
                 }
             }

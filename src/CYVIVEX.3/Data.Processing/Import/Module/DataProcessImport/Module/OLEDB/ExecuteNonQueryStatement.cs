@@ -62,7 +62,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
             OLENonQueryStatement ole = new OLENonQueryStatement(this.SQLStatement.Get(context));
 
-            var i = prop.OLEDB.ExecuteNonQueryStatement(ole);
+            var i = prop != null ? prop.OLEDB.ExecuteNonQueryStatement(ole) : -1;
 
             if (EffectedRecords != null)
                 EffectedRecords.Set(context, i);
