@@ -9,18 +9,18 @@ namespace CYVIVEX.Interface.Module.OLEDB
     {
         public static List<Type> ActivityList()
         {
-            List<Type> ActiviyTypes = new List<Type>();
-            foreach (Type T in System.Reflection.Assembly.GetExecutingAssembly().GetTypes())
+            List<Type> activityTypes = new List<Type>();
+            foreach (Type type in System.Reflection.Assembly.GetExecutingAssembly().GetTypes())
             {
-                if (T.GetInterfaces().Any(x =>
+                if (type.GetInterfaces().Any(x =>
                                    typeof(IUBIKActivity).IsAssignableFrom(x) || typeof(IUBIKNestableActivity).IsAssignableFrom(x)))
                 {
-                    ActiviyTypes.Add(T);
+                    activityTypes.Add(type);
                 }
             }
-            ActiviyTypes.Sort(delegate (Type t1, Type t2)
+            activityTypes.Sort(delegate (Type t1, Type t2)
             { return t1.Name.CompareTo(t2.Name); });
-            return ActiviyTypes;
+            return activityTypes;
         }
     }
 }

@@ -5,7 +5,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 {
     public class OLEAccess : DatabaseOLE
     {
-        private const string SQL_PROVIDER = "Microsoft.ACE.OLEDB.12.0";
+        private const string ACCESS_PROVIDER = "Microsoft.ACE.OLEDB.12.0";
 
         public OLEAccess(string dataSource, string pwd)
         {
@@ -17,7 +17,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
         {
             get
             {
-                return SQL_PROVIDER;
+                return ACCESS_PROVIDER;
             }
         }
 

@@ -65,15 +65,15 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
 				queryDescriptor.OLEStatement = new OLEQueryStatement(SQLStatement.Get(context));
 
-				string columnName = GetTableName(context);
+				string tableName = GetTableName(context);
 
-				if (!string.IsNullOrEmpty(columnName))
+				if (!string.IsNullOrEmpty(tableName))
 				{
-					queryDescriptor.TableName = columnName;
+					queryDescriptor.TableName = tableName;
 				}
 				else
 				{
-					columnName = queryDescriptor.TableName;
+					tableName = queryDescriptor.TableName;
 				}
 
 				var descriptors = new List<OLEColumnDescriptor>();
@@ -83,7 +83,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
 				if (oledbprop.OLEDB.ReadDataFromTable(queryDescriptor))
 				{
-					if (oledbprop.OLEDB.TryGetDataTable(columnName, out DataTable table))
+					if (oledbprop.OLEDB.TryGetDataTable(tableName, out DataTable table))
 					{
 						Table.Set(context, table);
 						Rows.Set(context, table.AsEnumerable());

@@ -312,7 +312,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
         /// <returns></returns>
         public virtual bool Update()
         {
-            bool returnValue = false;
+            bool hasErrors = false;
             Dictionary<string, List<DataRow>> tables = new Dictionary<string, List<DataRow>>();
             foreach (DataRow row in this.m_rowsToUpdate)
             {
@@ -343,10 +343,10 @@ namespace CYVIVEX.Interface.Module.OLEDB
                 catch (Exception exc)
                 {
                     AddError("Update", exc.Message);
-                    returnValue = true;
+                    hasErrors = true;
                 }
             }
-            return !returnValue;
+            return !hasErrors;
         }
 
         /// <summary>
