@@ -79,7 +79,7 @@ namespace CYVIVEX.Interface.Module.OLEDB.old
             if (ole.OpenConnection())
             {
                 Tables.Set(context, new List<OLETableDescriptor>(ole.TableDescriptors));
-                context.Properties.Add("OLEDBProperty", new OLEDBProperty(ole));
+                context.Properties.Add(OLEDBProperty.Name, new OLEDBProperty(ole));
                 if (Activities.Count > 0)
                 {
                     context.ScheduleActivity(Activities[0], OnChildCompleted);
@@ -125,7 +125,7 @@ namespace CYVIVEX.Interface.Module.OLEDB.old
             }
             else
             {
-                OLEDBProperty op = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+                OLEDBProperty op = context.Properties.Find(OLEDBProperty.Name) as OLEDBProperty;
                 if (op != null)
                 {
                     foreach (OLETransactionProperty p in op.Transactions)

@@ -57,7 +57,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		protected override void Execute(NativeActivityContext context)
 		{
 			var result = false;
-			var oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+			var oledbprop = context.Properties.Find(OLEDBProperty.Name) as OLEDBProperty;
 
 			if (oledbprop != null)
 			{
@@ -87,7 +87,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 					{
 						Table.Set(context, table);
 						Rows.Set(context, table.AsEnumerable());
-						context.Properties.Add("OLETableProperty", new OLETableProperty(table));
+						context.Properties.Add(OLETableProperty.Name, new OLETableProperty(table));
 
 						if (Activities.Count > 0)
 						{

@@ -70,7 +70,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		{
 			var result = false;
 
-			var tableProperty = context.Properties.Find("OLETableProperty") as OLETableProperty;
+			var tableProperty = context.Properties.Find(OLETableProperty.Name) as OLETableProperty;
 
 			if (tableProperty != null)
 			{
@@ -78,7 +78,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 				tableProperty.Table.Rows.Add(row);
 				DataRow.Set(context, row);
 
-				context.Properties.Add("OLERowProperty", new OLERowProperty(row) { NewRow = true });
+				context.Properties.Add(OLERowProperty.Name, new OLERowProperty(row) { NewRow = true });
 
 				result = true;
 

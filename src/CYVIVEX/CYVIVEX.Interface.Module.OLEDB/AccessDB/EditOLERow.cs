@@ -71,7 +71,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		{
 			DataRow row = DataRow.Get(context);
 
-			m_rowProperty = context.Properties.Find("OLERowProperty") as OLERowProperty;
+			m_rowProperty = context.Properties.Find(OLERowProperty.Name) as OLERowProperty;
 
 			if (m_rowProperty != null)
 			{
@@ -79,7 +79,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 			}
 			else
 			{
-				context.Properties.Add("OLERowProperty", new OLERowProperty(row) { NewRow = false });
+				context.Properties.Add(OLERowProperty.Name, new OLERowProperty(row) { NewRow = false });
 			}
 
 			if (Activities.Count > 0)

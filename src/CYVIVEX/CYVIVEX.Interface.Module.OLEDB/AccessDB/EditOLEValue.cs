@@ -108,7 +108,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
 			if (DataRow.Get(context) == null)
 			{
-				var property = context.Properties.Find("OLERowProperty") as OLERowProperty;
+				var property = context.Properties.Find(OLERowProperty.Name) as OLERowProperty;
 
 				if (property.Row != m_row.Get(context))
 				{
@@ -134,8 +134,8 @@ namespace CYVIVEX.Interface.Module.OLEDB
 
 		private void OnValueEvaluated(NativeActivityContext context, ActivityInstance completedInstance, object result)
 		{
-			var tableProperty = context.Properties.Find("OLETableProperty") as OLETableProperty;
-			var rowProperty = context.Properties.Find("OLERowProperty") as OLERowProperty;
+			var tableProperty = context.Properties.Find(OLETableProperty.Name) as OLETableProperty;
+			var rowProperty = context.Properties.Find(OLERowProperty.Name) as OLERowProperty;
 
 			if (tableProperty != null)
 			{

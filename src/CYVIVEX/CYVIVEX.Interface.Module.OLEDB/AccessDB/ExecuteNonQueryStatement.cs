@@ -58,7 +58,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
         /// <param name="context">The context.</param>
         protected override void Execute(NativeActivityContext context)
         {
-            OLEDBProperty prop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+            OLEDBProperty prop = context.Properties.Find(OLEDBProperty.Name) as OLEDBProperty;
 
             OLENonQueryStatement ole = new OLENonQueryStatement(this.SQLStatement.Get(context));
 

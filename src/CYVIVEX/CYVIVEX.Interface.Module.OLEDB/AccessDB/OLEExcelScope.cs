@@ -82,7 +82,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 					result = true;
 					Tables.Set(context, new List<OLETableDescriptor>(ole.TableDescriptors));
 
-					context.Properties.Add("OLEDBProperty", new OLEDBProperty(ole));
+					context.Properties.Add(OLEDBProperty.Name, new OLEDBProperty(ole));
 
 					if (Activities.Count > 0)
 					{
@@ -114,7 +114,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 			}
 			else
 			{
-				var property = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+				var property = context.Properties.Find(OLEDBProperty.Name) as OLEDBProperty;
 
 				if (property != null)
 				{

@@ -191,7 +191,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
                 {
                     res = true;
                     this.Tables.Set(context, new List<OLETableDescriptor>(ole.TableDescriptors));
-                    context.Properties.Add("OLEDBProperty", new OLEDBProperty(ole));
+                    context.Properties.Add(OLEDBProperty.Name, new OLEDBProperty(ole));
                     if (this.Activities.Count > 0)
                     {
                         context.ScheduleActivity(this.Activities[0], this.OnChildCompleted);
@@ -228,7 +228,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
             }
             else
             {
-                OLEDBProperty prop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+                OLEDBProperty prop = context.Properties.Find(OLEDBProperty.Name) as OLEDBProperty;
                 if (prop != null)
                 {
                     foreach (OLETransactionProperty oletransaction in prop.Transactions)

@@ -145,14 +145,14 @@ namespace CYVIVEX.Interface.Module.OLEDB
         {
             bool res = false;
             string tableName = this.GetTableName(context);
-            OLEDBProperty oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+            OLEDBProperty oledbprop = context.Properties.Find(OLEDBProperty.Name) as OLEDBProperty;
 
             DataTable table;
             if (oledbprop != null && oledbprop.OLEDB.TryGetDataTable(tableName, out table))
             {
                 this.Table.Set(context, table);
                 this.Rows.Set(context, table.AsEnumerable());
-                context.Properties.Add("OLETableProperty", new OLETableProperty(table));
+                context.Properties.Add(OLETableProperty.Name, new OLETableProperty(table));
                 if (this.Activities.Count > 0)
                 {
                     context.ScheduleActivity(this.Activities[0], this.OnChildCompleted);
@@ -178,8 +178,8 @@ namespace CYVIVEX.Interface.Module.OLEDB
             }
             else
             {
-                OLETableProperty prop = context.Properties.Find("OLETableProperty") as OLETableProperty;
-                OLEDBProperty oledbprop = context.Properties.Find("OLEDBProperty") as OLEDBProperty;
+                OLETableProperty prop = context.Properties.Find(OLETableProperty.Name) as OLETableProperty;
+                OLEDBProperty oledbprop = context.Properties.Find(OLEDBProperty.Name) as OLEDBProperty;
                 if (prop != null)
                 {
                     foreach (OLETransactionProperty oletransaction in prop.Transactions)
