@@ -54,7 +54,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
                         // strip $ on end
                         if (tableName.EndsWith("$"))
                         {
-                            tableName = tableName.TrimEnd(new char[] { '$' });
+                            tableName = tableName.TrimEnd('$');
                         }
                         worksheetNames.Add(tableName);
                     }

@@ -22,7 +22,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
         }
         internal override string CreateTableName(OLETableDescriptor table)
         {
-            return string.Format("{0}", table.TableName);
+            return table.TableName;
         }
 
         internal override string CreateParameterName(IColumnDescriptor column)

@@ -69,9 +69,7 @@ namespace CYVIVEX.Interface.Module.OLEDB.old
             bool success = true;
             TableBasedOLE ole = CreateOLEObject(GetDataSource(), GetInitialCatalogue(), GetUserName(), GetPassword());
 
-            List<Activity> activities = new List<Activity>();
-            activities.AddRange(GetChildActivities(typeof(CreateOLETableScope)));
-            foreach (Activity act in activities)
+            foreach (Activity act in GetChildActivities(typeof(CreateOLETableScope)))
             {
                 OLETableDescriptor ot = (act as CreateOLETableScope).CreateTableDescriptor(context);
                 ole.AddTableDescriptor(ot);

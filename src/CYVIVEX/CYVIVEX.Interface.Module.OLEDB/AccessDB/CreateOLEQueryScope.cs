@@ -76,10 +76,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 					tableName = queryDescriptor.TableName;
 				}
 
-				var descriptors = new List<OLEColumnDescriptor>();
-				descriptors.AddRange(Columns);
-
-				queryDescriptor.ColumnDescriptors = descriptors.ToArray();
+				queryDescriptor.ColumnDescriptors = Columns.ToArray();
 
 				if (oledbprop.OLEDB.ReadDataFromTable(queryDescriptor))
 				{

@@ -24,8 +24,6 @@ namespace CYVIVEX.Interface.Module.OLEDB
 	[ExportMetadata("Company", "Fentalin GmbH")]
     public class EditOLERow: CYVIVEXNativeActivity<bool>, IOLERowActivity, ICyvivexPlugin
     {
-		private OLERowProperty m_rowProperty;
-
 		#region Arguments
 
 		public InArgument<DataRow> DataRow {get; set;}
@@ -71,11 +69,11 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		{
 			DataRow row = DataRow.Get(context);
 
-			m_rowProperty = context.Properties.Find(OLERowProperty.Name) as OLERowProperty;
+			var rowProperty = context.Properties.Find(OLERowProperty.Name) as OLERowProperty;
 
-			if (m_rowProperty != null)
+			if (rowProperty != null)
 			{
-				m_rowProperty.Row = row;
+				rowProperty.Row = row;
 			}
 			else
 			{

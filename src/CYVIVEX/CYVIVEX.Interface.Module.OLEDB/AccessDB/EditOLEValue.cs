@@ -68,7 +68,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		{
 			bool hasOLEParent = false;
 
-			var activity = (Activity)this;
+			Activity activity = this;
 
 			do
 			{

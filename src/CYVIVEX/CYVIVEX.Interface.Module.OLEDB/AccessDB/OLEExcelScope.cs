@@ -63,11 +63,10 @@ namespace CYVIVEX.Interface.Module.OLEDB
 		{
 			bool result = false;
 			string fullPath = FullPath.Get(context);
-			bool containsHeaders = ContainsHeaders;
 
 			if (!String.IsNullOrEmpty(fullPath))
 			{
-				var ole = new OLEExcel(fullPath, containsHeaders);
+				var ole = new OLEExcel(fullPath, ContainsHeaders);
 
 				foreach (var child in GetChildActivities(typeof(CreateOLETableScope)))
 				{

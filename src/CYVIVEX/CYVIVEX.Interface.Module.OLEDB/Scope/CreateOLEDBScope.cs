@@ -113,9 +113,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
                 this.InitialCatalogue.Get(context), 
                 this.UserName.Get(context), 
                 this.Password.Get(context));
-            List<Activity> list = new List<Activity>();
-            list.AddRange(base.GetChildActivities(typeof(CreateOLETableScope)));
-            foreach (Activity o in list)
+            foreach (Activity o in base.GetChildActivities(typeof(CreateOLETableScope)))
             {
                 OLETableDescriptor table = (o as CreateOLETableScope).CreateTableDescriptor(context);
                 ole.AddTableDescriptor(table);
@@ -162,13 +160,11 @@ namespace CYVIVEX.Interface.Module.OLEDB
                 }
                 else if(!(activity is CreateOLEQueryScope) && !(activity is ExecuteNonQueryStatement))
                 {
-                    metadata.AddValidationError(string.Format("{0} only allows {1},{2} or {3} as first level children", new object[]
-                    {
+                    metadata.AddValidationError(string.Format("{0} only allows {1},{2} or {3} as first level children",
                         typeof(OLESQLScope).Name,
                         typeof(CreateOLEQueryScope).Name,
                         typeof(CreateOLETableScope).Name,
-                        typeof(ExecuteNonQueryStatement).Name
-                    }));
+                        typeof(ExecuteNonQueryStatement).Name));
                 }
             }
             base.CacheMetadata(metadata);

@@ -177,10 +177,9 @@ namespace CYVIVEX.Interface.Module.OLEDB
         {
             bool res = false;
             string fullPath = this.FullPath.Get(context);
-            bool containsHeaders = this.ContainsHeaders;
             if (!string.IsNullOrEmpty(fullPath))
             {
-                OLEExcel ole = new OLEExcel(fullPath, containsHeaders);
+                OLEExcel ole = new OLEExcel(fullPath, this.ContainsHeaders);
                 foreach (Activity child in this.GetChildActivities(typeof(CreateOLETableScope)))
                 {
                     var tableScope = child as CreateOLETableScope;

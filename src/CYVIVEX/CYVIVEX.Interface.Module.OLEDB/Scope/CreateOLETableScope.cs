@@ -231,9 +231,7 @@ namespace CYVIVEX.Interface.Module.OLEDB
                 TableName = GetTableName(context)
             };
 
-            IColumnDescriptor[] columns = Columns.ToArray();
-
-            td.ColumnDescriptors = columns;
+            td.ColumnDescriptors = Columns.ToArray();
 
             return td;
         }
