@@ -177,11 +177,11 @@ namespace CYVIVEX.Interface.Module.OLEDB
         /// <param name="completed">The completed.</param>
         protected virtual void OnChildCompleted(NativeActivityContext context, ActivityInstance completed)
         {
-            int count = this.current.Get(context) + 1;
-            if (count < this.Activities.Count)
+            int next = this.current.Get(context) + 1;
+            if (next < this.Activities.Count)
             {
-                context.ScheduleActivity(this.Activities[count], this.OnChildCompleted);
-                this.current.Set(context, count);
+                context.ScheduleActivity(this.Activities[next], this.OnChildCompleted);
+                this.current.Set(context, next);
             }
             else
             {

@@ -125,14 +125,14 @@ namespace CYVIVEX.Interface.Module.OLEDB
             if (this.TableName != null && this.TableName.Expression != null)
             {
                 var expr = this.TableName.Expression;
-                var nuExpr = expr as Microsoft.VisualBasic.Activities.VisualBasicValue<string>;
+                var vbExpression = expr as Microsoft.VisualBasic.Activities.VisualBasicValue<string>;
 
                 if (expr is System.Activities.Expressions.Literal<string>)
                 {
-                    nuExpr = new Microsoft.VisualBasic.Activities.VisualBasicValue<string>("\"" + expr.ToString() + "\"");
+                    vbExpression = new Microsoft.VisualBasic.Activities.VisualBasicValue<string>("\"" + expr.ToString() + "\"");
                 }
 
-                tableName = Invoker.Evaluate<object, string>(null, nuExpr, new List<System.Reflection.Assembly>() { typeof(CreateOLETableScope).Assembly }, context.DataContext);
+                tableName = Invoker.Evaluate<object, string>(null, vbExpression, new List<System.Reflection.Assembly>() { typeof(CreateOLETableScope).Assembly }, context.DataContext);
             }
             return tableName;
         }
@@ -170,11 +170,11 @@ namespace CYVIVEX.Interface.Module.OLEDB
         /// <param name="completed">The completed.</param>
         protected virtual void OnChildCompleted(NativeActivityContext context, ActivityInstance completed)
         {
-            int count = this.current.Get(context) + 1;
-            if (count < this.Activities.Count)
+            int next = this.current.Get(context) + 1;
+            if (next < this.Activities.Count)
             {
-                context.ScheduleActivity(this.Activities[count], this.OnChildCompleted);
-                this.current.Set(context, count);
+                context.ScheduleActivity(this.Activities[next], this.OnChildCompleted);
+                this.current.Set(context, next);
             }
             else
             {
